@@ -64,7 +64,7 @@ namespace PribeTor
             while ((entry = zip.GetNextEntry()) != null)
             {
                 // entries resolving outside the target directory are not extracted
-                String target = Path.GetFullPath(dir + "\\" + entry.Name);
+                String target = Path.GetFullPath(dir + Path.DirectorySeparatorChar + entry.Name);
                 // The root ends with a separator, so a sibling folder whose name only starts with
                 // the target name does not pass this prefix test. Case is ignored, as Windows
                 // paths are.
@@ -76,13 +76,13 @@ namespace PribeTor
 
                 // create directory
                 if (directory != string.Empty)
-                    Directory.CreateDirectory(dir + "\\" + directory);
+                    Directory.CreateDirectory(dir + Path.DirectorySeparatorChar + directory);
 
                 // Directory entries have an empty file name and only get their folder created
                 // above.
                 if (filename != string.Empty)
                 {
-                    using (FileStream streamWriter = File.Create(dir + "\\" + entry.Name))
+                    using (FileStream streamWriter = File.Create(dir + Path.DirectorySeparatorChar + entry.Name))
                     {
 
                         int size = 32768;
@@ -110,8 +110,13 @@ namespace PribeTor
             ZipFile z = null;
             string zip_temp_name = fileZipName + "_temp";
 
-            // This is a plain substring test on the two strings as given. A relative path or a
-            // different case will not be caught.
+            // The folder must end with a separator: entry names are cut from the full paths at its
+            // length, and an archive beside the folder must not pass the test below.
+            if (!dirToZip.EndsWith(Path.DirectorySeparatorChar.ToString()))
+                dirToZip += Path.DirectorySeparatorChar;
+
+            // This is a plain substring test on the two strings. A relative path or a different
+            // case will not be caught.
             if (fileZipName.Contains(dirToZip)) throw new Exception("Destination Zip file, is located into the directory you want to zip.");
 
             try
@@ -137,8 +142,8 @@ namespace PribeTor
                 }
                 
                 // A trailing separator is added because CreateZipFile joins the folder and the
-                // file name by plain concatenation.
-                CreateZipFile(Path.GetDirectoryName(fileZipName) + "\\", Path.GetFileName(fileZipName), dir, addRootFiles, exludedExtensions);
+                // file name by plain concatenation. The full path gives a bare file name its folder.
+                CreateZipFile(Path.GetDirectoryName(Path.GetFullPath(fileZipName)) + Path.DirectorySeparatorChar, Path.GetFileName(fileZipName), dir, addRootFiles, exludedExtensions);
                 return true;
             }
             catch (Exception ex)
