@@ -48,7 +48,7 @@ namespace Tests
         [Fact]
         public void ZipFolder_ArchivesFolderBesideIt()
         {
-            string src = MakeFolder("a.txt", "sub/c.txt", "sub/d.LOG");
+            string src = MakeFolder("a.txt", "Makefile", "sub/c.txt", "sub/d.LOG");
             Directory.CreateDirectory(Path.Combine(src, "empty"));
             string zip = src + ".zip";
             File.WriteAllText(zip, "old");
@@ -58,18 +58,23 @@ namespace Tests
             try { Assert.True(clsZip.ZipFolder(zip, src, true, ".tmp;.log;")); }
             finally { clsZip.OnZipProgress -= h; }
 
-            Assert.Equal(new[] { "a.txt=a.txt", "empty/", "sub/", "sub/c.txt=sub/c.txt" }, Entries(zip));
+            Assert.Equal(new[] { "Makefile=Makefile", "a.txt=a.txt", "empty/", "sub/", "sub/c.txt=sub/c.txt" }, Entries(zip));
             Assert.False(File.Exists(zip + "_temp"));
-            Assert.Equal(new[] { "1/3", "2/3" }, reports);
+            Assert.Equal(new[] { "1/4", "2/4", "3/4" }, reports);
         }
 
         [Fact]
         public void ZipFolder_LeavesOutRootFilesAndRejectsBadFolders()
         {
             string src = MakeFolder("a.txt", "sub/c.txt");
+            string bak = Directory.CreateDirectory(Path.Combine(_root, "bak", "src")).FullName;
             string cwd = Directory.GetCurrentDirectory();
             Directory.SetCurrentDirectory(_root);
-            try { Assert.True(clsZip.ZipFolder("out.zip", "src" + Path.DirectorySeparatorChar, false)); }
+            try
+            {
+                Assert.True(clsZip.ZipFolder("out.zip", "src" + Path.DirectorySeparatorChar, false));
+                Assert.True(clsZip.ZipFolder(Path.Combine(bak, "out.zip"), "src", false));
+            }
             finally { Directory.SetCurrentDirectory(cwd); }
 
             string zip = Path.Combine(_root, "out.zip");

@@ -37,8 +37,8 @@ namespace PribeTor
         {
             try
             {
-                _fs.Close();
                 _zip_out_stream.Close();
+                _fs.Close();
                 _zip_in_stream.Close();
             }
             catch (Exception ex)
@@ -59,6 +59,8 @@ namespace PribeTor
             ZipInputStream zip = new ZipInputStream(File.OpenRead(file));
 
             ZipEntry entry;
+            // The archive is closed even when an entry fails to extract.
+            using (zip)
             // GetNextEntry returns null after the last entry, which ends the loop; the same stream
             // then serves the current entry's data through zip.Read.
             while ((entry = zip.GetNextEntry()) != null)
@@ -115,9 +117,9 @@ namespace PribeTor
             if (!dirToZip.EndsWith(Path.DirectorySeparatorChar.ToString()))
                 dirToZip += Path.DirectorySeparatorChar;
 
-            // This is a plain substring test on the two strings. A relative path or a different
-            // case will not be caught.
-            if (fileZipName.Contains(dirToZip)) throw new Exception("Destination Zip file, is located into the directory you want to zip.");
+            // Both paths are made full, so a relative one is compared by where it points. A
+            // different case will not be caught.
+            if (Path.GetFullPath(fileZipName).StartsWith(Path.GetFullPath(dirToZip), StringComparison.Ordinal)) throw new Exception("Destination Zip file, is located into the directory you want to zip.");
 
             try
             {
@@ -309,8 +311,8 @@ namespace PribeTor
                         {
                             // Extensions are matched as ".ext;" inside a semicolon list, ignoring
                             // case. For example, ".log;.tmp;" excludes "a.TMP", but ".tmp" without
-                            // a trailing ';' excludes nothing.
-                            if (excludedExtensions.ToLower().Contains(fileSystemInfo.Extension.ToLower() + ";")) continue;
+                            // a trailing ';' excludes nothing. A file with no extension is never excluded.
+                            if (fileSystemInfo.Extension != "" && excludedExtensions.ToLower().Contains(fileSystemInfo.Extension.ToLower() + ";")) continue;
                             // One character fewer is cut than for folders, so the leading
                             // separator stays in the name. A file directly in the root gives an
                             // empty name, which is included only when addRootFiles is set.
