@@ -11,8 +11,7 @@ namespace Common
             if (Place < 0) return Source;
             // An empty Find makes LastIndexOf return the end of the string, so Replace is
             // appended.
-            string result = Source.Remove(Place, Find.Length).Insert(Place, Replace);
-            return result;
+            return Source.Remove(Place, Find.Length).Insert(Place, Replace);
         }
 
         public static string ReplaceFirstOccurance(this string Source, string Find, string Replace)
@@ -20,8 +19,7 @@ namespace Common
             // The search is culture-sensitive. An empty Find returns 0, so Replace is prefixed.
             int Place = Source.IndexOf(Find);
             if (Place < 0) return Source;
-            string result = Source.Remove(Place, Find.Length).Insert(Place, Replace);
-            return result;
+            return Source.Remove(Place, Find.Length).Insert(Place, Replace);
         }
     }
 }
