@@ -88,7 +88,7 @@ namespace PribeTor
                     {
 
                         int size = 32768;
-                        byte[] data = new byte[32768];
+                        byte[] data = new byte[size];
                         while (true)
                         {
                             // Read returns 0 at the end of the current entry's data, not the end
@@ -109,7 +109,6 @@ namespace PribeTor
         }
         public static bool ZipFolder(String fileZipName, String dirToZip, bool addRootFiles, string exludedExtensions = "")
         {
-            ZipFile z = null;
             string zip_temp_name = fileZipName + "_temp";
 
             // The folder must end with a separator: entry names are cut from the full paths at its
@@ -159,7 +158,6 @@ namespace PribeTor
             }
             finally 
             {
-                if(z != null) z.Close();
                 // The finally block runs after the catch block has restored the copy. Deleting the
                 // temporary file here also removes the old archive after a successful run.
                 if (File.Exists(zip_temp_name)) File.Delete(zip_temp_name);
